@@ -20,11 +20,11 @@ namespace DrameDor
     /// </summary>
     public enum WhichLicenseKeyScheme
     {
-        EmailPlusKeyPlusCount = 101, KeyPlusCount = 102, Unknown = 103
+        EmailPlusKeyPlusCount = 101, KeyPlusCount = 102, Unknown = 103, GenericAlert2_KeyGen3_WithNew = 104
     };
 
     /// <summary>
-    /// Members run consecutively from 101 to 118 with Unknown last; like the scheme enum, the
+    /// Members run consecutively from 101 to 119; like the scheme enum, the
     /// default value 0 names no member.
     /// </summary>
     public enum WhichS3File
@@ -46,7 +46,8 @@ namespace DrameDor
         DeactivatedLicenseKeys = 115,
         DorsaRenLicenseKeys = 116,
         DorsaRenSeeedLicenseKeys = 117,
-        Unknown = 118
+        Unknown = 118,
+        eLicenseInfo_XML = 119
     };
 
     public class frmDrameDor : System.Windows.Forms.Form

@@ -26,6 +26,13 @@ namespace DrameDor
 
         public string m_strSaltValue = "YOUR_SALT_VALUE";
 
+        /// <summary>
+        /// Set by Licensor.ComputeLicenseKey before each key is made; it takes part in the key.
+        /// </summary>
+        public static string ProductCode = "";
+        public static string PassPhrase = "YOUR_PASS_PHRASE";
+        public static string SaltValue = "YOUR_SALT_VALUE";
+
         public abstract void abstractMethod();              // makes this class an abstract class
     }
 }

@@ -15,5 +15,18 @@ namespace DrameDor
 
         bool m_bConversionOK;
         RegistryKey m_regKey;
+
+        // The product part of the path is the app name passed in.
+        public GlobalPreference(string strProductName)
+        {
+            m_strPreferenceFolder = @"Software\" + strProductName + "\\" +
+                Application.ProductVersion + "\\GlobalPreference";
+            m_regKey = Registry.CurrentUser.CreateSubKey(m_strPreferenceFolder);
+        }
+
+        public void Write(string strName, object value)
+        {
+            m_regKey.SetValue(strName, value);
+        }
     }
 }

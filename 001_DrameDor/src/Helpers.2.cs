@@ -16,7 +16,7 @@ namespace DrameDor
     /// Static helpers for connectivity, OS version, window menus, admin checks and machine
     /// identity.
     /// </summary>
-    public class Helpers
+    public partial class Helpers
     {
         //==============================================================        
         public static bool IsConnectedToInternet()
@@ -65,15 +65,6 @@ namespace DrameDor
         }
 
         //===================================================
-        [DllImport("user32", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true)]
-        static extern IntPtr GetSystemMenu(IntPtr hwnd, int bRevert);
-
-        [DllImport("user32", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true)]
-        static extern int DeleteMenu(IntPtr hMenu, int nPosition, int wFlags);
-
-        [DllImport("user32", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true)]
-        static extern int GetMenuItemCount(IntPtr hMenu);
-
         /// <summary>
         /// With MF_BYPOSITION, DeleteMenu takes the item's zero-based position, not a command id.
         /// </summary>

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 
 namespace DrameDor
 {
-    public class Helpers
+    public partial class Helpers
     {
         private const int RESET = 1024;
 

@@ -11,19 +11,8 @@ namespace DrameDor
     /// Thin wrapper over the Win32 private profile API. path always holds the full file name that
     /// is read and written.
     /// </summary>
-    public class IniFile
+    public partial class IniFile
     {
-        public string path;
-        //=========================================
-        [DllImport("kernel32")]
-        private static extern int WritePrivateProfileString(string section, string key, string val, String filePath);
-
-        /// <summary>
-        /// Neither import sets CharSet, so the ANSI entry points are used. Characters outside the
-        /// current code page may not survive a round trip.
-        /// </summary>
-        [DllImport("kernel32")]
-        private static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath);
         //=========================================
 
         private string m_strBasename = "MYAPP.INI";

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace DrameDor
 {
-    public class IniFile
+    public partial class IniFile
     {
         public string path;
             

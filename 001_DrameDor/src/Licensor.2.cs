@@ -17,7 +17,7 @@ namespace DrameDor {
     /// All state is static and shared by the process. Init must run before any file property is
     /// used, otherwise the paths are "" and file calls fail.
     /// </summary>
-    public class Licensor {
+    public partial class Licensor {
         /// <summary>
         /// Each public field is the backing store of the property of the same meaning. Writing
         /// either one changes both.

@@ -3,7 +3,10 @@
  * use, the key and activation email, activation and consumption flags, the overall result, and the
  * decrypted license fields.
  */
+using System;
 using System.Windows.Forms;
+using Amazon;
+using Amazon.S3;
 
 namespace DrameDor
 {
@@ -73,5 +76,35 @@ namespace DrameDor
         /// limit at run time; it starts at one.
         /// </summary>
         public static int MAX_ACTIVATIONS = 1; // maximum number of activations that a license key allows.
+
+        //==============================================
+        public static bool IsAmazonS3Available()
+        {
+            // True only when the request succeeds. The setting DRAMEDOR_S3_SERVICE_URL points
+            // the client at another S3 endpoint; unset, Amazon's is used.
+            try
+            {
+                AmazonS3Config config = new AmazonS3Config();
+                string strServiceURL = Environment.GetEnvironmentVariable("DRAMEDOR_S3_SERVICE_URL");
+
+                if (String.IsNullOrEmpty(strServiceURL))
+                    config.RegionEndpoint = RegionEndpoint.USEast1;
+                else
+                {
+                    config.ServiceURL = strServiceURL;
+                    config.ForcePathStyle = true;
+                }
+
+                using (AmazonS3Client client = new AmazonS3Client(MY_AWS_ACCESS_KEY_ID, MY_AWS_SECRET_KEY, config))
+                    client.ListBuckets();
+
+                return true;
+            }
+            catch (Exception exceptNormal)
+            {
+                strExceptionMessage = exceptNormal.Message;
+                return false;
+            }
+        }
     }
 }
