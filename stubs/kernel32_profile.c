@@ -19,25 +19,38 @@ static char *trim(char *s)
     return s;
 }
 
+/* A "[name]" line: sets *in_section to whether name is section and returns 1; else returns 0. */
+static int section_line(char *s, const char *section, int *in_section)
+{
+    char *close;
+    if (*s != '[') return 0;
+    close = strchr(s, ']');
+    if (close) *close = '\0';
+    *in_section = strcasecmp(trim(s + 1), section) == 0;
+    return 1;
+}
+
+/* A "key=value" line for key: returns the trimmed value; else NULL. */
+static char *key_value(char *s, const char *key)
+{
+    char *eq = strchr(s, '=');
+    if (!eq) return NULL;
+    *eq = '\0';
+    return strcasecmp(trim(s), key) == 0 ? trim(eq + 1) : NULL;
+}
+
 /* Finds key in section; copies its value into out (size bytes) and returns 1, or returns 0. */
 static int find_value(const char *section, const char *key, const char *file, char *out, size_t size)
 {
-    char line[4096], *s, *eq;
+    char line[4096], *s, *found_value;
     int in_section = 0, found = 0;
     FILE *f = fopen(file, "r");
     if (!f) return 0;
     while (!found && fgets(line, sizeof line, f)) {
         s = trim(line);
-        if (*s == '[') {
-            char *close = strchr(s, ']');
-            if (close) *close = '\0';
-            in_section = strcasecmp(trim(s + 1), section) == 0;
-        } else if (in_section && (eq = strchr(s, '=')) != NULL) {
-            *eq = '\0';
-            if (strcasecmp(trim(s), key) == 0) {
-                snprintf(out, size, "%s", trim(eq + 1));
-                found = 1;
-            }
+        if (!section_line(s, section, &in_section) && in_section && (found_value = key_value(s, key)) != NULL) {
+            snprintf(out, size, "%s", found_value);
+            found = 1;
         }
     }
     fclose(f);
@@ -62,8 +75,8 @@ int GetPrivateProfileString(const char *section, const char *key, const char *de
 
 int WritePrivateProfileString(const char *section, const char *key, const char *value, const char *file)
 {
-    char line[4096], copy[4096], *s, *eq;
-    int in_section = 0, section_seen = 0, written = 0;
+    char line[4096], copy[4096], *s;
+    int in_section = 0, was_in_section, section_seen = 0, written = 0, ok = 0;
     char *text = NULL;
     size_t len = 0;
     FILE *out = open_memstream(&text, &len);
@@ -72,22 +85,18 @@ int WritePrivateProfileString(const char *section, const char *key, const char *
     while (f && fgets(line, sizeof line, f)) {
         snprintf(copy, sizeof copy, "%s", line);
         s = trim(copy);
-        if (*s == '[') {
-            char *close = strchr(s, ']');
-            if (in_section && !written) {
+        was_in_section = in_section;
+        if (section_line(s, section, &in_section)) {
+            /* Leaving the section without the key: add it at the section's end. */
+            if (was_in_section && !written) {
                 fprintf(out, "%s=%s\n", key, value);
                 written = 1;
             }
-            if (close) *close = '\0';
-            in_section = strcasecmp(trim(s + 1), section) == 0;
             section_seen |= in_section;
-        } else if (in_section && (eq = strchr(s, '=')) != NULL) {
-            *eq = '\0';
-            if (strcasecmp(trim(s), key) == 0) {
-                if (!written) fprintf(out, "%s=%s\n", key, value);
-                written = 1;
-                continue;
-            }
+        } else if (in_section && key_value(s, key) != NULL) {
+            if (!written) fprintf(out, "%s=%s\n", key, value);
+            written = 1;
+            continue;
         }
         fputs(line, out);
         if (line[strlen(line) - 1] != '\n') fputc('\n', out);
@@ -101,9 +110,9 @@ int WritePrivateProfileString(const char *section, const char *key, const char *
 
     f = fopen(file, "w");
     if (f) {
-        fwrite(text, 1, len, f);
+        ok = fwrite(text, 1, len, f) == len;
         fclose(f);
     }
     free(text);
-    return f != NULL;
+    return ok;
 }
