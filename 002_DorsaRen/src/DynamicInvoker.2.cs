@@ -188,12 +188,12 @@ public partial class DynamicInvoker {
 				if (!(source > -1d && source < 1.8446744073709552e+19)) {
 					flags |= 32;
 				}
-				// When the unsigned result reads as at least 2^63, 2^63 is subtracted in double
+				// When the source is at least 2^63, 2^63 is subtracted in double
 				// arithmetic and added back as an unsigned constant.
-				double converted = result;
+				double converted = source;
 				if (!(converted < 9.223372036854776e+18)) {
-					double shifted = (long)result - 9.223372036854776e+18;
-					result = (ulong)shifted + 9223372036854775808ul;
+					double shifted = source - 9.223372036854776e+18;
+					result = (ulong)(long)shifted + 9223372036854775808ul;
 				}
 			} else {
 				if (!(source > -9.223372036854778e+18 && source < 9.223372036854776e+18)) {
