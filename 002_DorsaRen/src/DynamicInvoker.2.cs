@@ -190,8 +190,7 @@ public partial class DynamicInvoker {
 				}
 				// When the source is at least 2^63, 2^63 is subtracted in double
 				// arithmetic and added back as an unsigned constant.
-				double converted = source;
-				if (!(converted < 9.223372036854776e+18)) {
+				if (!(source < 9.223372036854776e+18)) {
 					double shifted = source - 9.223372036854776e+18;
 					result = (ulong)(long)shifted + 9223372036854775808ul;
 				}
