@@ -60,10 +60,10 @@ public partial class DynamicInvoker {
 		}
 		
 		/// <summary>
-		/// Despite its name this computes NAND (~a | ~b), not a copy, and tags the result with the
-		/// same zero and top-bit rules as BitwiseNor.
+		/// Computes NAND (~a | ~b) and tags the result with the same zero and top-bit rules as
+		/// BitwiseNor.
 		/// </summary>
-		public static NumericValue Clone(NumericValue left, NumericValue right) {
+		public static NumericValue BitwiseNand(NumericValue left, NumericValue right) {
 			ulong result = ~left.AsUInt64() | ~right.AsUInt64();
 			Int64Value value = new Int64Value((long)result);
 			int flags = 0;

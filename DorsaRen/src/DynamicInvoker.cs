@@ -3,8 +3,9 @@
  * RemoveFirst, hands them to a static helper on a NumericValue subclass, and adds the helper's
  * result back. Some handlers first read an inline operand from reader, such as a 32-bit token or a
  * constant, and resolve tokens through ResolveMember. Exception handling shares the field
- * FABB7735: one handler rethrows it and ReadMethodBody clears it. Native buffers are recorded in
- * addresses, and memberCache and dynamicMethodCache are locked on every lookup and insert.
+ * pendingException: one handler rethrows it and LeaveToTarget clears it. Native buffers are
+ * recorded in addresses, and memberCache and dynamicMethodCache are locked on every lookup and
+ * insert.
  */
 using System;
 using System.Collections.Generic;
@@ -14,7 +15,7 @@ using System.Runtime.InteropServices;
 
 public partial class DynamicInvoker
 {
-    private void DuplicateTop()
+    private void ConvertTopToUInt16()
     {
         // Pops one value and pushes only UInt16Value.ReadUInt16 of it, so the stack depth is
         // unchanged and the popped value is not kept.
@@ -22,7 +23,7 @@ public partial class DynamicInvoker
         valueStack.Add(UInt16Value.ReadUInt16(value));
     }
 
-    private void ApplyTopOperator()
+    private void ApplyBitwiseNand()
     {
         // The right operand is popped before the left, so the value pushed last becomes the
         // helper's second argument; every binary handler below keeps this order.
@@ -31,10 +32,10 @@ public partial class DynamicInvoker
         valueStack.Add(IntValue.BitwiseNand(left, right));
     }
 
-    private void PushIntConstant()
+    private void PushFloatConstant()
     {
-        // Reads a single-precision float from the operand stream and wraps it in a Comparator.
-        valueStack.Add(new Comparator(reader.ReadSingle()));
+        // Reads a single-precision float from the operand stream and wraps it in a SingleValue.
+        valueStack.Add(new SingleValue(reader.ReadSingle()));
     }
 
     private void ConvertTopToSByte()
@@ -59,17 +60,17 @@ public partial class DynamicInvoker
         if (array == null)
             throw new ArgumentException();
         // Reads the element through Array.GetValue using the index as Int32, then passes it with
-        // the resolved element type to qf.
-        valueStack.Add(NumericValue.qf(array.GetValue(index.AsInt32()), elementType));
+        // the resolved element type to FromObject.
+        valueStack.Add(NumericValue.FromObject(array.GetValue(index.AsInt32()), elementType));
     }
 
-    private void RethrowPending2()
+    private void RethrowPending()
     {
         // With nothing pending this is InvalidOperationException; otherwise the stored exception
         // object itself is thrown.
-        if (FABB7735 == null)
+        if (pendingException == null)
             throw new InvalidOperationException();
-        throw FABB7735;
+        throw pendingException;
     }
 
     private void AllocateNativeBuffer()
@@ -81,18 +82,18 @@ public partial class DynamicInvoker
         valueStack.Add(new PointerValue2(buffer));
     }
 
-    private void ApplyPointerArithmetic()
+    private void ApplyPointerBitwiseOr()
     {
         NumericValue right = valueStack.RemoveFirst();
         NumericValue left = valueStack.RemoveFirst();
         valueStack.Add(PointerValue2.BitwiseOr(left, right));
     }
 
-    private void ClearPendingException()
+    private void EndFinally()
     {
         // With no pending exception the reader returns to its saved position; otherwise
         // NotifyListeners runs and the position is left alone.
-        if (FABB7735 == null)
+        if (pendingException == null)
         {
             reader.PopToPosition();
             return;
@@ -120,32 +121,32 @@ public partial class DynamicInvoker
         return type;
     }
 
-    private void ApplyComparison2()
+    private void ApplyInt64ShiftLeft()
     {
         NumericValue right = valueStack.RemoveFirst();
         NumericValue left = valueStack.RemoveFirst();
         valueStack.Add(Int64Value.ShiftLeft(left, right));
     }
 
-    private void ApplyAddition()
+    private void ApplySingleAddition()
     {
         NumericValue right = valueStack.RemoveFirst();
         NumericValue left = valueStack.RemoveFirst();
-        valueStack.Add(Comparator.Add(left, right));
+        valueStack.Add(SingleValue.Add(left, right));
     }
 
-    private void ApplyLogicalOperator()
+    private void ApplyInt64Division()
     {
         NumericValue right = valueStack.RemoveFirst();
         NumericValue left = valueStack.RemoveFirst();
         valueStack.Add(Int64Value.Divide(left, right));
     }
 
-    private void ApplyShiftOperator()
+    private void ApplyInt64Nand()
     {
         NumericValue right = valueStack.RemoveFirst();
         NumericValue left = valueStack.RemoveFirst();
-        valueStack.Add(Int64Value.Clone(left, right));
+        valueStack.Add(Int64Value.BitwiseNand(left, right));
     }
 
     private void ApplyRelationalOperator()
@@ -167,24 +168,24 @@ public partial class DynamicInvoker
             object cached;
             if (memberCache.TryGetValue(key, out cached))
                 return (SignatureDecoder)cached;
-            // On a miss, the raw bytes from D20ECAB2 are decoded once and the decoder is stored
+            // On a miss, the raw bytes from the module are decoded once and the decoder is stored
             // for later calls.
-            byte[] signature = D20ECAB2.ResolveSignature(token);
+            byte[] signature = module.ResolveSignature(token);
             SignatureDecoder decoder = new SignatureDecoder();
-            decoder.DecodeSignature(signature, D20ECAB2);
+            decoder.DecodeSignature(signature, module);
             memberCache.Add(key, decoder);
             return decoder;
         }
     }
 
-    private void ApplyMultiplication()
+    private void ApplySingleModulo()
     {
         NumericValue right = valueStack.RemoveFirst();
         NumericValue left = valueStack.RemoveFirst();
-        valueStack.Add(Comparator.Modulo(left, right));
+        valueStack.Add(SingleValue.Modulo(left, right));
     }
 
-    private void ApplyBitwiseAnd()
+    private void ApplyIntAddition()
     {
         NumericValue right = valueStack.RemoveFirst();
         NumericValue left = valueStack.RemoveFirst();
@@ -223,20 +224,20 @@ public partial class DynamicInvoker
         throw new InvalidOperationException();
     }
 
-    private void ApplyBitwiseOr()
+    private void ApplyInt64Remainder()
     {
         NumericValue right = valueStack.RemoveFirst();
         NumericValue left = valueStack.RemoveFirst();
         valueStack.Add(Int64Value.Remainder(left, right));
     }
 
-    private void PushNegatedValue()
+    private void TruncateTopToInt()
     {
         NumericValue value = valueStack.RemoveFirst();
         valueStack.Add(IntValue.Truncate(value));
     }
 
-    private void ApplySubtraction()
+    private void ApplyIntMaximum()
     {
         NumericValue right = valueStack.RemoveFirst();
         NumericValue left = valueStack.RemoveFirst();
@@ -266,7 +267,7 @@ public partial class DynamicInvoker
         valueStack.Add(new IntValue((int)method.Invoke(null, null)));
     }
 
-    private void ReadMethodBody()
+    private void LeaveToTarget()
     {
         // Reads a target key, then pushes the popped value's Int32 onto the reader's stack before
         // any buckets are popped.
@@ -291,7 +292,7 @@ public partial class DynamicInvoker
             reader.PushValue(sizes[i - 1]);
         // Clears the pending exception and trims the stack before jumping back through
         // PopToPosition.
-        FABB7735 = null;
+        pendingException = null;
         valueStack.TrimToCapacity();
         reader.PopToPosition();
     }
@@ -353,7 +354,7 @@ public partial class DynamicInvoker
             value = Convert.ToSByte(obj);
         }
 
-        public override Type __nabb23c4c1095b500d65f9f23()
+        public override Type GetValueType()
         {
             return typeof(sbyte);
         }
