@@ -20,7 +20,7 @@ public partial class DynamicValue
 		/// 0 and flag 2 is set. With a left operand of 0 the result is 0xFFFFFFFF and flag 4 is
 		/// set. The zero and sign flags are exclusive because of the else-if.
 		/// </summary>
-		public static StackValue BitwiseOr2(StackValue left, StackValue right)
+		public static StackValue BitwiseNand(StackValue left, StackValue right)
 		{
 			uint bits = ~left.ToUInt32() | ~right.ToUInt32();
 			IntValue result = new IntValue((int)bits);
@@ -48,19 +48,19 @@ public partial class DynamicValue
 
 		public override IntPtr ToIntPtr()
 		{
-			return new IntPtr(cb);
+			return new IntPtr(intValue);
 		}
 
 		public override object GetRawValue()
 		{
-			return cb;
+			return intValue;
 		}
 
 		/// <summary>
 		/// Computes ~(a | b). For example, 1 and 2 give ~3 = 0xFFFFFFFC, which sets the sign flag
 		/// 4.
 		/// </summary>
-		public static StackValue NorValues(StackValue left, StackValue right)
+		public static StackValue BitwiseNor(StackValue left, StackValue right)
 		{
 			uint bits = ~left.ToUInt32() & ~right.ToUInt32();
 			IntValue result = new IntValue((int)bits);
@@ -79,22 +79,22 @@ public partial class DynamicValue
 
 		public override char ToChar()
 		{
-			return (char)cb;
+			return (char)intValue;
 		}
 
 		public override void SetRawValue(object value)
 		{
 			// Convert.ToInt32 rounds fractional inputs, throws OverflowException when the value is
 			// out of Int32 range, and maps a null object to 0.
-			cb = Convert.ToInt32(value);
+			intValue = Convert.ToInt32(value);
 		}
 
 		public override short ToInt16()
 		{
-			return (short)cb;
+			return (short)intValue;
 		}
 
-		public static StackValue Divide2(StackValue left, StackValue right)
+		public static StackValue Divide(StackValue left, StackValue right)
 		{
 			// When bit 8 is set, the operands are divided as unsigned. For example, -2 / 2 gives
 			// 0xFFFFFFFE / 2 = 0x7FFFFFFF, whereas signed division gives -1. Either path throws
@@ -108,7 +108,7 @@ public partial class DynamicValue
 
 		public override uint ToUInt32()
 		{
-			return (uint)cb;
+			return (uint)intValue;
 		}
 
 		/// <summary>
@@ -165,7 +165,7 @@ public partial class DynamicValue
 
 		public IntValue(int value)
 		{
-			cb = value;
+			intValue = value;
 		}
 	}
 
@@ -174,7 +174,7 @@ public partial class DynamicValue
 	/// fence, and writes issue the fence first, so each access is ordered against the surrounding
 	/// memory operations.
 	/// </summary>
-	private sealed class ObjectValue2 : ConcreteValue
+	private sealed class BarrierWrapper : ConcreteValue
 	{
 		private StackValue inner;
 
