@@ -122,8 +122,6 @@ namespace DrameDor
         //===================================================
         public static bool IsRunningAsAdministrator()
         {
-            bool ok = true;
-
             WindowsIdentity identity = WindowsIdentity.GetCurrent();
             WindowsPrincipal principal = new WindowsPrincipal(identity);
 
@@ -136,7 +134,7 @@ namespace DrameDor
                 return false;
             }
 
-            return ok;
+            return true;
         }
 
         //===================================================
@@ -277,7 +275,7 @@ namespace DrameDor
             char[] charsToEncode = new char[iMaxLength];
 
             for (int i = 0; i < strSource.Length; i++)
-                charsToEncode[i] = (char)((int)strSource[i] + 1);
+                charsToEncode[i] = (char)(strSource[i] + 1);
 
             strResult = new string(charsToEncode);
 
@@ -289,7 +287,7 @@ namespace DrameDor
             char[] charsToDecode = new char[iMaxLength];
 
             for (int i = 0; i < strSource.Length; i++)
-                charsToDecode[i] = (char)((int)strSource[i] - 1);
+                charsToDecode[i] = (char)(strSource[i] - 1);
 
             strResult = new string(charsToDecode);
 
